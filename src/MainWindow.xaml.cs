@@ -148,6 +148,7 @@ namespace Proxy_Grabber_scrapper_WPF
         void start_grab(string source)
         {
             Dispatcher.Invoke(new Action(() => {
+                int count_api1 = list_proxi.Count();
                 string pattern2 = @"<td>(.*?)</td><td>(.*?)</td>";
                 var r2 = new Regex(pattern2);
                 MatchCollection matchlist2 = r2.Matches(source);
@@ -161,7 +162,7 @@ namespace Proxy_Grabber_scrapper_WPF
                         list_proxi.Add(proxies);
                     }
                 }
-                this.listbox1.Items.Add(string.Format("Found {0} Proxies From API 2", list_proxi.Count()));
+                this.listbox1.Items.Add(string.Format("Found {0} Proxies From API 2", list_proxi.Count() - count_api1));
             }));
 
         }
@@ -172,14 +173,15 @@ namespace Proxy_Grabber_scrapper_WPF
         /// </summary>
         void proxy_check(string type_proxy)
         {
-            Parallel.ForEach(list_proxi, new ParallelOptions { MaxDegreeOfParallelism = 100 }, proxies =>
+            List<string> list_type = type_proxy == "socks4" ? list_socks4 : type_proxy == "socks5" ? list_socks5 : list_proxi;
+            Parallel.ForEach(list_type, new ParallelOptions { MaxDegreeOfParallelism = 100 }, proxies =>
             {
                 string[] proxy_parse = proxies.Split(':');
                 string proxy_address = proxy_parse[0];
                 int proxy_port = int.Parse(proxy_parse[1]);
                 try
                 {
-                    IWebProxy proxy = new WebProxy(proxy_address, proxy_port);
+                    IWebProxy proxy = new WebProxy(string.Format("{0}://{1}:{2}", type_proxy, proxy_address, proxy_port));
                     WebClient w = new WebClient();
                     w.Timeout = 3500;
                     w.Proxy = proxy;
