@@ -62,6 +62,10 @@ namespace Proxy_Grabber_scrapper_WPF
         /// 1 lets the next Start click begin a run; 0 while a run has been started.
         /// </summary>
         private int on = 1;
+        /// <summary>
+        /// The run last started; the next run waits for it to end before it clears the lists.
+        /// </summary>
+        private Thread last_run;
 
 
         public MainWindow()
@@ -83,20 +87,39 @@ namespace Proxy_Grabber_scrapper_WPF
         void proxy1()
         {
             string a = "https://api.proxyscrape.com/?request=getproxies&proxytype=http&timeout=10000&country=all&ssl=all&anonymity=all";
-            string source = httpmethod.get(a);
+            string source = get_source(a);
             start_grab2(source, "http");
         }
         void proxy_socks4()
         {
             string a = "https://api.proxyscrape.com/?request=getproxies&proxytype=socks4&timeout=10000&country=all&ssl=all&anonymity=all";
-            string source = httpmethod.get(a);
+            string source = get_source(a);
             start_grab2(source, "socks4");
         }
         void proxy_socks5()
         {
             string a = "https://api.proxyscrape.com/?request=getproxies&proxytype=socks5&timeout=10000&country=all&ssl=all&anonymity=all";
-            string source = httpmethod.get(a);
+            string source = get_source(a);
             start_grab2(source, "socks5");
+        }
+
+        /// <summary>
+        /// httpmethod.get for the run thread. A failed fetch is listed and gives no proxies, so the
+        /// other lists are still grabbed and checked.
+        /// </summary>
+        string get_source(string url)
+        {
+            try
+            {
+                return httpmethod.get(url);
+            }
+            catch (WebException ex)
+            {
+                Dispatcher.Invoke(new Action(() => {
+                    listbox1.Items.Add(string.Format("Failed {0} : {1}", url, ex.Message));
+                }));
+                return "";
+            }
         }
 
         void start_grab2(string source, string type_proxy)
@@ -141,7 +164,7 @@ namespace Proxy_Grabber_scrapper_WPF
         void proxy2()
         {
             string a = "https://us-proxy.org/";
-            string source = httpmethod.get(a);
+            string source = get_source(a);
             start_grab(source);
         }
 
@@ -238,7 +261,7 @@ namespace Proxy_Grabber_scrapper_WPF
 
         /// <summary>
         /// The first click starts a run. A later click only resets on to 1 and leaves any running
-        /// thread alone.
+        /// thread alone; a run started while another is still going waits for it to end.
         /// </summary>
         private void Tg_Btn_Click(object sender, RoutedEventArgs e)
         {
@@ -247,9 +270,20 @@ namespace Proxy_Grabber_scrapper_WPF
                 on = 0;
                 listbox1.Items.Add("Processing");
                 // The network work runs off the UI thread, in order: fetch all lists, check them,
-                // then print the totals. ListBox updates go through Dispatcher.Invoke.
+                // then print the totals. ListBox updates go through Dispatcher.Invoke. Each run
+                // starts with empty lists; the WorkingBro files keep earlier results.
+                Thread previous = last_run;
                 Thread run = new Thread(() =>
                 {
+                    if (previous != null)
+                        previous.Join();
+                    list_proxi.Clear();
+                    list_socks4.Clear();
+                    list_socks5.Clear();
+                    Valid_http.Clear();
+                    Valid_socks4.Clear();
+                    Valid_socks5.Clear();
+                    Invalid.Clear();
                     proxy1();
                     proxy_socks4();
                     proxy_socks5();
@@ -268,6 +302,7 @@ namespace Proxy_Grabber_scrapper_WPF
                         listbox1.Items.Add("");
                     }));
                 });
+                last_run = run;
                 run.Start();
             }
             else
