@@ -127,8 +127,6 @@ namespace Proxy_Grabber_scrapper_WPF
             Dispatcher.Invoke(new Action(() =>
             {
                 string pattern3 = @"(.*):(.*)";
-                var r3 = new Regex(pattern3);
-                MatchCollection matchlist3 = r3.Matches(source);
                 foreach (Match item in Regex.Matches(source, pattern3))
                 {
                     string a = item.Value;
@@ -173,8 +171,6 @@ namespace Proxy_Grabber_scrapper_WPF
             Dispatcher.Invoke(new Action(() => {
                 int count_api1 = list_proxi.Count();
                 string pattern2 = @"<td>(.*?)</td><td>(.*?)</td>";
-                var r2 = new Regex(pattern2);
-                MatchCollection matchlist2 = r2.Matches(source);
                 foreach (Match item in Regex.Matches(source, pattern2))
                 {
                     string a = item.Value.Replace(@"<td>", "");

@@ -18,12 +18,10 @@ namespace Proxy_Grabber_scrapper_WPF
             httpWebRequest.Method = "GET";
             httpWebRequest.Timeout = 5000;
             httpWebRequest.UserAgent = "Mozilla/5.0 (X11; Linux x86_64) AppleWebKit/537.36 (KHTML, like Gecko) Ubuntu Chromium/37.0.2062.94 Chrome/37.0.2062.94 Safari/537.36";
-            var httpResponse = (HttpWebResponse)httpWebRequest.GetResponse();
+            var httpResponse = httpWebRequest.GetResponse();
             using (var streamReader = new System.IO.StreamReader(httpResponse.GetResponseStream()))
             {
-                var result = streamReader.ReadToEnd();
-
-                return result;
+                return streamReader.ReadToEnd();
             }
         }
     }
