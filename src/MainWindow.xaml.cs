@@ -44,7 +44,7 @@ namespace Proxy_Grabber_scrapper_WPF
         [DllImport("user32.DLL", EntryPoint = "ReleaseCapture")]
         private static extern void ReleaseCapture();
         [DllImport("user32.DLL", EntryPoint = "SendMessage")]
-        private static extern void SendMessage(IntPtr one, int two, int three, int four);
+        private static extern void SendMessage(IntPtr hWnd, int msg, int wParam, int lParam);
         //End Drag Drop Form
         private List<string> list_proxi = new List<string>();
         private List<string> list_socks4 = new List<string>();
@@ -88,19 +88,19 @@ namespace Proxy_Grabber_scrapper_WPF
         {
             string a = "https://api.proxyscrape.com/?request=getproxies&proxytype=http&timeout=10000&country=all&ssl=all&anonymity=all";
             string source = get_source(a);
-            start_grab2(source, "http");
+            start_grab_api1(source, "http");
         }
         void proxy_socks4()
         {
             string a = "https://api.proxyscrape.com/?request=getproxies&proxytype=socks4&timeout=10000&country=all&ssl=all&anonymity=all";
             string source = get_source(a);
-            start_grab2(source, "socks4");
+            start_grab_api1(source, "socks4");
         }
         void proxy_socks5()
         {
             string a = "https://api.proxyscrape.com/?request=getproxies&proxytype=socks5&timeout=10000&country=all&ssl=all&anonymity=all";
             string source = get_source(a);
-            start_grab2(source, "socks5");
+            start_grab_api1(source, "socks5");
         }
 
         /// <summary>
@@ -122,12 +122,12 @@ namespace Proxy_Grabber_scrapper_WPF
             }
         }
 
-        void start_grab2(string source, string type_proxy)
+        void start_grab_api1(string source, string type_proxy)
         {
             Dispatcher.Invoke(new Action(() =>
             {
-                string pattern3 = @"(.*):(.*)";
-                foreach (Match item in Regex.Matches(source, pattern3))
+                string pattern = @"(.*):(.*)";
+                foreach (Match item in Regex.Matches(source, pattern))
                 {
                     string a = item.Value;
                     if (type_proxy.Contains("http"))
@@ -163,15 +163,15 @@ namespace Proxy_Grabber_scrapper_WPF
         {
             string a = "https://us-proxy.org/";
             string source = get_source(a);
-            start_grab(source);
+            start_grab_api2(source);
         }
 
-        void start_grab(string source)
+        void start_grab_api2(string source)
         {
             Dispatcher.Invoke(new Action(() => {
                 int count_api1 = list_proxi.Count();
-                string pattern2 = @"<td>(.*?)</td><td>(.*?)</td>";
-                foreach (Match item in Regex.Matches(source, pattern2))
+                string pattern = @"<td>(.*?)</td><td>(.*?)</td>";
+                foreach (Match item in Regex.Matches(source, pattern))
                 {
                     string a = item.Value.Replace(@"<td>", "");
                     if (a.Contains("."))
